@@ -288,6 +288,7 @@ public static class MathLibraryParser
         else if (expression.StartsWith("ROOT("))
             result = MathLib.Root(doubleArray[0], doubleArray[1]);
 
+        if (double.IsNaN(result)) error = ErrorCode.NaN;
         return result;
     }
 

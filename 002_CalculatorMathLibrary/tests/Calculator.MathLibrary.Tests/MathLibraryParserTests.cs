@@ -39,6 +39,7 @@ public class MathLibraryParserTests
     [InlineData("1/0", ErrorCode.NaN)]
     [InlineData("5%0", ErrorCode.NaN)]
     [InlineData("3.5!", ErrorCode.NaN)]
+    [InlineData("ROOT(-4;2)", ErrorCode.NaN)]
     public void ReportsErrorWithNaN(string expression, ErrorCode expected)
     {
         Assert.Equal(double.NaN, Evaluate(expression, out var error));
