@@ -70,7 +70,7 @@ public static class MathLib
         if (truncatedA != a || a < 0)
             return double.NaN;
 
-        for (int i = 2; i <= truncatedA; i++)
+        for (int i = 2; i <= truncatedA && double.IsFinite(result); i++)
             result *= i;
         return result;
     }
@@ -96,6 +96,8 @@ public static class MathLib
     /// <returns></returns>
     public static double Root(double a, double b)
     {
+        if (a < 0 && System.Math.Abs(b % 2) == 1)
+            return -System.Math.Pow(-a, 1 / b);
         return System.Math.Pow(a, 1 / b);
     }
 

@@ -33,7 +33,7 @@ public static class MathLibraryParser
     /// Possible functions are: RND(a; b), ROOT(a; b)
     /// out ErrorCode error is set to ErrorCode.Ok if there is no error.
     /// If error is set to ErrorCode.SyntaxError then expression must be wrong and result of function is double.NaN.
-    /// If error is set to ErrorCode.NaN then expression tried to do illegal operation (dividing by 0, taking root of negative number...) and result of function is double.NaN.
+    /// If error is set to ErrorCode.NaN then expression tried to do illegal operation (dividing by 0, taking even root of negative number...) and result of function is double.NaN.
     /// </summary>
     /// <param name="expression">Expression to evaluate.</param>
     /// <param name="error">Is set to ErrorCode.Ok if there is no error.
@@ -252,7 +252,7 @@ public static class MathLibraryParser
     /// Evaluates function.
     /// Possible functions are: RND(a; b), ROOT(a; b)
     /// If error is set to ErrorCode.SyntaxError then expression must be wrong and result of function is double.NaN.
-    /// If error is set to ErrorCode.NaN then expression tried to do illegal operation (dividing by 0, taking root of negative number...) and result of function is double.NaN.
+    /// If error is set to ErrorCode.NaN then expression tried to do illegal operation (dividing by 0, taking even root of negative number...) and result of function is double.NaN.
     /// </summary>
     /// <param name="expression">Expression containing function.</param>
     /// <param name="error">Return value. Error code.</param>

@@ -15,7 +15,9 @@ public class MathLibTests
         Assert.Equal(1, MathLib.Mod(7, 3));
         Assert.Equal(8, MathLib.Power(2, 3));
         Assert.Equal(3, MathLib.Root(9, 2));
+        Assert.Equal(-3, MathLib.Root(-27, 3));
         Assert.Equal(120, MathLib.Factorial(5, 0));
+        Assert.Equal(double.PositiveInfinity, MathLib.Factorial(double.PositiveInfinity, 0));
     }
 
     [Fact]
