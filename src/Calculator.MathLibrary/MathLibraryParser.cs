@@ -184,7 +184,7 @@ public static class MathLibraryParser
             }
             else if (IsOperator(expression, ref index))
             {
-                string a = expression.Substring(first, index - first).Trim();
+                string @operator = expression.Substring(first, index - first).Trim();
 
                 if (wasPreviousOperator)
                 {
@@ -192,14 +192,14 @@ public static class MathLibraryParser
                     return new List<string>();
                 }
 
-                if (a[0] != '!')
+                if (@operator[0] != '!')
                 {
-                    AddOperator(ref operators, ref postfix, a[0]);
+                    AddOperator(ref operators, ref postfix, @operator[0]);
                     wasPreviousOperator = true;
                 }
                 else
                 {
-                    postfix.Add(a);
+                    postfix.Add(@operator);
                 }
             }
             else if (IsFunction(expression, ref index))
@@ -261,22 +261,22 @@ public static class MathLibraryParser
     {
         error = ErrorCode.Ok;
         double result = double.NaN;
-        string[] array = SplitArguments(expression.Substring(expression.IndexOf('(') + 1, expression.Length - expression.IndexOf('(') - 1));
+        string[] arguments = SplitArguments(expression.Substring(expression.IndexOf('(') + 1, expression.Length - expression.IndexOf('(') - 1));
 
-        if(array.Length != 2)
+        if(arguments.Length != 2)
         {
             error = ErrorCode.SyntaxError;
             return result;
         }
 
-        double[] doubleArray = new double[2];
+        double[] argumentValues = new double[2];
 
-        for(int i = 0; i < array.Length; ++i)
+        for(int i = 0; i < arguments.Length; ++i)
         {
-            doubleArray[i] = Evaluate(array[i], out error);
+            argumentValues[i] = Evaluate(arguments[i], out error);
             if (error != ErrorCode.Ok) return result;
 
-            if (double.IsNaN(doubleArray[i]))
+            if (double.IsNaN(argumentValues[i]))
             {
                 error = ErrorCode.NaN;
                 return result;
@@ -284,9 +284,9 @@ public static class MathLibraryParser
         }
 
         if (expression.StartsWith("RND("))
-            result = MathLib.Rand(doubleArray[0], doubleArray[1]);
+            result = MathLib.Rand(argumentValues[0], argumentValues[1]);
         else if (expression.StartsWith("ROOT("))
-            result = MathLib.Root(doubleArray[0], doubleArray[1]);
+            result = MathLib.Root(argumentValues[0], argumentValues[1]);
 
         if (double.IsNaN(result)) error = ErrorCode.NaN;
         return result;
@@ -457,9 +457,9 @@ public static class MathLibraryParser
     /// <returns>All arguments, each as its own string.</returns>
     private static string[] SplitArguments(string expression)
     {
-        List<string> ls = new List<string>();
+        List<string> arguments = new List<string>();
         int nested = 0;
-        string temp = "";
+        string argument = "";
         foreach(char @char in expression)
         {
             if (@char == '(')
@@ -469,16 +469,16 @@ public static class MathLibraryParser
 
             if(@char == ';' && nested == 0)
             {
-                ls.Add(temp.Trim());
-                temp = "";
+                arguments.Add(argument.Trim());
+                argument = "";
             }
             else
-            temp += @char.ToString();
+            argument += @char.ToString();
         }
 
-        ls.Add(temp.Trim());
+        arguments.Add(argument.Trim());
 
-        return ls.ToArray();
+        return arguments.ToArray();
     }
 
     /// <summary>
